@@ -8,8 +8,8 @@ using System.Collections.Generic;
 
 public class PacksControler : MonoBehaviour {
 
-    public string packsPath = @"../YGOAdventure\/Assets\/Resources\/Packs\/";
-    public string imgPackPath = @"../YGOAdventure\/Assets\/Resources\/PacksImgs\/";
+    public string packsPath = @"../YGOAdventure/Assets/Resources/Packs/";
+    public string imgPackPath = @"../YGOAdventure/Assets/Resources/PacksImgs/";
     public GameObject GameController;
     private DatabaseFilter DB;
     private string areaTag = "PackDisplay"; //Remember to put the tag for the card display area on the UI System
@@ -82,7 +82,7 @@ public class PacksControler : MonoBehaviour {
                 cardList = cardList + Names[int.Parse(s)]+"\n";
             }else
             {
-                cardList += s;
+                cardList += s + "\n";
             }
         }
         newCard.GetComponent<PackInfo>().CardList = cardList;

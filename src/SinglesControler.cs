@@ -9,7 +9,7 @@ using System.IO;
 public class SinglesControler : MonoBehaviour {
 
     public string EDOPath = @"C:\ProjectIgnis\";
-    public string picPath = @"pics\";
+    public string picPath = @"pics/";
 
     public GameObject CardPrefab; //Put your card display prefab here
     public GameObject GameController;
@@ -18,7 +18,7 @@ public class SinglesControler : MonoBehaviour {
     private Dictionary<int, string> Names;
     public GameObject SinglesDisplayArea;
     private List<GameObject> CardList = new List<GameObject>();
-    private string singlesPath = @"../YGOAdventure\/Assets\/Resources\/Singles\/";
+    private string singlesPath = @"../YGOAdventure/Assets/Resources/Singles/";
 
     // Use this for initialization
     void Start () {

@@ -15,22 +15,22 @@ public class ComandControler : MonoBehaviour
     public GameObject txtPrefav1;
     public GameObject txtPrefav2;
     public Text BalanceText;
-    private string EDOPath = "C:\\ProjectIgnis\\"; //aPath to edopro, a default value is here, but you should restart this application after installing the game to this path.
+    public string EDOPath = "C:\\ProjectIgnis\\"; //aPath to edopro, a default value is here, but you should restart this application after installing the game to this path.
       private string EDOURL = "https://mega.nz/file/9SoRnIKA#4dhuMY83KIFqhuEZCUbqoUSzUoBukkQuEmhyW2i1_p8";//Download link for EDOPro
-     string deckPath = "../YGOAdventure\\\\Assets\\\\Resources\\\\";
-     string staringDecks = "StartingDecks\\\\";
-     string ScriptsPath = "../YGOAdventure\\Assets\\Resources\\Scripts\\";
-     string PicsPath = "../YGOAdventure\\Assets\\Resources\\Pics\\";
-     string ExpansionsPath = "../YGOAdventure\\Assets\\Resources\\Expansions\\";
+     string deckPath = "../YGOAdventure/Assets/Resources/";
+     string staringDecks = "StartingDecks/";
+     string ScriptsPath = "../YGOAdventure/Assets/Resources/Scripts/";
+     string PicsPath = "../YGOAdventure/Assets/Resources/Pics/";
+     string ExpansionsPath = "../YGOAdventure/Assets/Resources/Expansions/";
    
     //EDOPro paths
-     string EDOScriptsPath = "script\\adventure"; //The "adventure" sub-directory is required to distingish card scripts that are to be loaded from outside applications
+     string EDOScriptsPath = "script/adventure"; //The "adventure" sub-directory is required to distingish card scripts that are to be loaded from outside applications
      string EDOExpansionsPath = "expansions";
      string EDOPicsPath = "pics";
     //Default paths
-    public string windBotPath = "../YGOAdventure\\Assets\\Resources\\WindBot\\";
+    public string windBotPath = "../YGOAdventure/Assets/Resources/WindBot/";
     private string deckName = "ADVDECK.ydk"; //the name of the deck file, which should be in its own right the deck that a palyer is using, which is referenced both inside this aplication and inside EDOPro. Its is changed to be usable by EDOPro and Windbot, but the original in is edited by this very application.
-    private string configPath = "config\\";
+    private string configPath = "config/";
     private string configName = "system.conf";
 
 
@@ -373,7 +373,7 @@ public class ComandControler : MonoBehaviour
 
     public int CompareDecks(int MaxDorps)
     {
-        List<string> EDOPro = readDeck(Path.Combine(EDOPath + "deck\\", deckName));
+        List<string> EDOPro = readDeck(Path.Combine(EDOPath + "deck/", deckName));
         List<string> Deck = readDeck(Path.Combine(deckPath, deckName));
 
         if (EDOPro.Count > Deck.Count)
@@ -422,7 +422,7 @@ public class ComandControler : MonoBehaviour
         {
 
             string decsource = Path.Combine(deckPath, deckName);
-            string decdest = Path.Combine(EDOPath + "deck\\", deckName);
+            string decdest = Path.Combine(EDOPath + "deck/", deckName);
             string text = System.IO.File.ReadAllText(decsource);
             System.IO.File.WriteAllText(decdest, text);
         }
@@ -437,7 +437,7 @@ public class ComandControler : MonoBehaviour
         try
         {
 
-            string decsource = Path.Combine(EDOPath + "deck\\", deckName);
+            string decsource = Path.Combine(EDOPath + "deck/", deckName);
             string decdest = Path.Combine(deckPath, deckName);
             string text = System.IO.File.ReadAllText(decsource);
             System.IO.File.WriteAllText(decdest, text);

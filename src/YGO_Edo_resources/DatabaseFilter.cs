@@ -7,7 +7,7 @@ public class DatabaseFilter : MonoBehaviour
 {
     public Dictionary<int, string> cardsMap;
     static string[] cardsArr;
-    private string DBPath = "../YGOAdventure\\\\Assets\\\\Resources\\\\Dbs\\\\";
+    private string DBPath = "../YGOAdventure/Assets/Resources/Dbs/";
     public string DBName = "Names.txt";
 
     // Start is called before the first frame update

@@ -9,8 +9,8 @@ using System.Security.Cryptography;
 public class DeckControler : MonoBehaviour
 {
     public string EDOPath = "C:\\ProjectIgnis\\"; //aPath to edopro, a default value is here, but you should restart this application after installing the game to this path.
-    public string deckPath = "../YGOAdventure\\Assets\\Resources\\"; //The folder where the resources folde are stored.
-    public string picPath = "pics\\"; //EDO's pick folder
+    public string deckPath = "../YGOAdventure/Assets/Resources/"; //The folder where the resources folde are stored.
+    public string picPath = "pics/"; //EDO's pick folder
     public string deckName = "ADVDECK.ydk"; //the name of the deck file, which should be in its own right the deck that a palyer is using, which is referenced both inside this aplication and inside EDOPro. Its is changed to be usable by EDOPro and Windbot, but the original in is edited by this very application.
 
 
@@ -22,7 +22,7 @@ public class DeckControler : MonoBehaviour
     private Dictionary<int, string> DB_Names; //A dictionary object == Hash map == Dictionery, that holds cards id and names to affix to card images.
     void Start()
     {
-        
+        DB_Names = GameControler.GetComponent<DatabaseFilter>().GetDBNames();
     }
     public string readDeck()
     {

@@ -9,8 +9,8 @@ public class Enemycontroler : MonoBehaviour
     public DeckControler DCont;
     public ComandControler CCont;
 
-    public string EnemiesPath = "../YGOAdventure\\Assets\\Resources\\Enemies\\";
-    public string imgEnemyPath = "../YGOAdventure\\Assets\\Resources\\EnemiesImgs\\";
+    public string EnemiesPath = "../YGOAdventure/Assets/Resources/Enemies/";
+    public string imgEnemyPath = "../YGOAdventure/Assets/Resources/EnemiesImgs/";
 
     public GameObject EnemySlotPrefab;
     public GameObject EnemyDisplayArea;
