@@ -59,7 +59,7 @@ string Run(string[] words)
             scene.DC.DisplayDeck(scene.DC.ListDeckIDs());
             return null;
         case "contents" when pack != null:
-            pack.transform.Find("Image").GetComponent<PackButtonAction>().OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Right });
+            Scene.Part<PackButtonAction>(pack, "Image").OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Right });
             return null;
         case "buy" when pack != null:
             pack.GetComponent<PackInfo>().givePack();
@@ -87,22 +87,14 @@ GameObject Pick(GameObject area, string[] words)
     return words.Length > 1 && int.TryParse(words[1], out n) && n >= 1 && n <= shown.Count ? shown[n - 1] : null;
 }
 
-T Part<T>(GameObject slot, string path)
-{
-    Transform found = slot.transform;
-    foreach (string child in path.Split('/'))
-        found = found.Find(child);
-    return found.GetComponent<T>();
-}
-
 string Name(GameObject slot, string path)
 {
-    return Part<Text>(slot, path).text.Trim();
+    return Scene.Part<Text>(slot, path).text.Trim();
 }
 
 string Picture(GameObject slot, string path)
 {
-    Sprite sprite = Part<Image>(slot, path).sprite;
+    Sprite sprite = Scene.Part<Image>(slot, path).sprite;
     return sprite == null ? "(no picture)" : "(picture " + sprite.texture.width + "x" + sprite.texture.height + ")";
 }
 

@@ -157,8 +157,17 @@ public class Scene
         return area.transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy).ToList();
     }
 
+    // The component T of the child at path ("Panel/Text") of a slot.
+    public static T Part<T>(GameObject slot, string path)
+    {
+        Transform found = slot.transform;
+        foreach (string child in path.Split('/'))
+            found = found.Find(child);
+        return found.GetComponent<T>();
+    }
+
     public List<string> Info()
     {
-        return Shown(InfoText).Select(line => line.transform.Find("Panel").Find("Text").GetComponent<Text>().text).ToList();
+        return Shown(InfoText).Select(line => Part<Text>(line, "Panel/Text").text).ToList();
     }
 }

@@ -51,10 +51,7 @@ public class JobTests : IDisposable
 
     static string Text(Component slot, string path)
     {
-        Transform found = slot.transform;
-        foreach (string child in path.Split('/'))
-            found = found.Find(child);
-        return found.GetComponent<Text>().text;
+        return Scene.Part<Text>(slot.gameObject, path).text;
     }
 
     string EdoLog()
@@ -77,7 +74,7 @@ public class JobTests : IDisposable
         Assert.Single(Scene.Shown(scene.StarDisplay));
         List<EnemyInfo> enemies = All<EnemyInfo>(scene.EnemyDisplay);
         Assert.Equal(new[] { "Rex", "Weevil" }, enemies.Select(e => Text(e, "EnemyName")).OrderBy(n => n));
-        Assert.All(enemies, e => Assert.Equal(8, e.transform.Find("Frame").Find("Image").GetComponent<Image>().sprite.texture.width));
+        Assert.All(enemies, e => Assert.Equal(8, Scene.Part<Image>(e.gameObject, "Frame/Image").sprite.texture.width));
 
         List<PackInfo> packs = All<PackInfo>(scene.PackDisplay);
         Assert.Equal("PriceCards", Text(packs[0], "Panel/packName"));
@@ -85,7 +82,7 @@ public class JobTests : IDisposable
         Assert.Equal(new[] { 300, 100, 100 }, packs.Select(p => p.price));
         Assert.Equal("300", Text(packs[0], "Panel/Button/Text"));
         Assert.Equal(4, packs[0].CardList.Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
-        Assert.All(packs, p => Assert.NotNull(p.transform.Find("Image").GetComponent<Image>().sprite));
+        Assert.All(packs, p => Assert.NotNull(Scene.Part<Image>(p.gameObject, "Image").sprite));
         Assert.Empty(Scene.Shown(scene.PackDisplay));
         Assert.False(scene.SinglesDisplay.activeSelf);
         Assert.Equal(3, All<SingleInfo>(scene.SinglesDisplay).Count);
@@ -136,7 +133,7 @@ public class JobTests : IDisposable
     {
         scene.CC.TogglePacks();
         scene.Frame();
-        PackButtonAction button = All<PackInfo>(scene.PackDisplay).Single(p => p.name == "MetalRaiders").transform.Find("Image").GetComponent<PackButtonAction>();
+        PackButtonAction button = Scene.Part<PackButtonAction>(All<PackInfo>(scene.PackDisplay).Single(p => p.name == "MetalRaiders").gameObject, "Image");
 
         button.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Left });
         Assert.Equal(new[] { "You can right click a Pack to check its content" }, scene.Info());
@@ -194,7 +191,7 @@ public class JobTests : IDisposable
     public void DuelsClimbTheLadderOfEnemies()
     {
         List<string> kept = MainCards(EdoDeckPath).Skip(2).ToList();
-        File.WriteAllText(EdoDeckPath, "#main\n" + string.Join("\n", kept) + "\n" + File.ReadAllText(EdoDeckPath).Substring(File.ReadAllText(EdoDeckPath).IndexOf("#extra")));
+        File.WriteAllText(EdoDeckPath, "#main\n" + string.Join("\n", kept) + "\n");
         Environment.SetEnvironmentVariable("WINDBOT_RESULT", "Win");
         Enemy("Weevil").StarDuel();
         Assert.Equal("500", scene.BalanceText.text);
@@ -269,7 +266,7 @@ public class JobTests : IDisposable
         DC.DisplayDeck(new List<string> { "4031928", "24094653" });
         List<GameObject> shown = Scene.Shown(scene.MainDeckDisplay);
         Assert.Equal(new[] { "Change of Heart", "Polymerization" }, shown.Select(s => Text(s.transform, "Panel/cardName").Trim()));
-        Assert.All(shown, s => Assert.NotNull(s.transform.Find("Image").GetComponent<Image>().sprite));
+        Assert.All(shown, s => Assert.NotNull(Scene.Part<Image>(s, "Image").sprite));
     }
 
     [Fact]
