@@ -22,14 +22,10 @@ namespace UnityEngine
             return (T)(Object)clone;
         }
 
+        // src/ destroys only GameObjects: with their children and components.
         public static void Destroy(Object obj)
         {
-            GameObject go = obj as GameObject;
-            if (go == null)
-            {
-                obj.destroyed = true;
-                return;
-            }
+            GameObject go = (GameObject)obj;
             go.transform.SetParent(null, false);
             go.DestroyTree();
         }
