@@ -56,7 +56,8 @@ string Run(string[] words)
             scene.CC.EditDeck();
             return null;
         case "deck":
-            scene.DC.DisplayDeck(scene.DC.ListDeckIDs());
+            string[] sections = scene.DC.readDeck().Split("#extra");
+            scene.DC.DisplayDeck(Ids(sections[0]), Ids(sections[1].Split("!side")[0]));
             return null;
         case "contents" when pack != null:
             Scene.Part<PackButtonAction>(pack, "Image").OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Right });
@@ -85,6 +86,12 @@ GameObject Pick(GameObject area, string[] words)
     List<GameObject> shown = Scene.Shown(area);
     int n;
     return words.Length > 1 && int.TryParse(words[1], out n) && n >= 1 && n <= shown.Count ? shown[n - 1] : null;
+}
+
+// The card ids of a section of a deck file.
+List<string> Ids(string section)
+{
+    return section.Split('\n').Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")).ToList();
 }
 
 string Name(GameObject slot, string path)
@@ -121,5 +128,6 @@ void Show()
     List("Packs", scene.PackDisplay, p => Name(p, "Panel/packName") + " for " + Name(p, "Panel/Button/Text") + " " + Picture(p, "Image"));
     List("Singles", scene.SinglesDisplay, s => Name(s, "Panel/cardName") + " for " + s.GetComponent<SingleInfo>().price + " " + Picture(s, "Image"));
     List("Deck", scene.MainDeckDisplay, c => Name(c, "Panel/cardName") + " " + Picture(c, "Image"));
+    List("Extra deck", scene.ExtraDeckDisplay, c => Name(c, "Panel/cardName") + " " + Picture(c, "Image"));
     Console.WriteLine();
 }

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public class Scene
 {
-    public GameObject GameController, InfoText, PackDisplay, SinglesDisplay, EnemyDisplay, StarDisplay, MainDeckDisplay;
+    public GameObject GameController, InfoText, PackDisplay, SinglesDisplay, EnemyDisplay, StarDisplay, MainDeckDisplay, ExtraDeckDisplay;
     public Text BalanceText, EnemyText;
     public ComandControler CC;
     public DeckControler DC;
@@ -74,7 +74,7 @@ public class Scene
         EnemyDisplay = Make("EnemyDisplay", null, "EnemyDisplay");
         StarDisplay = Make("StarDisplay", null, "StarDisplay");
         MainDeckDisplay = Make("MainDeckDisplay", null, "MainDeckDisplay");
-        Make("ExtraDeckDisplay", null, "ExtraDeckDisplay");
+        ExtraDeckDisplay = Make("ExtraDeckDisplay", null, "ExtraDeckDisplay");
 
         CC = GameController.AddComponent<ComandControler>();
         Enemycontroler EC = GameController.AddComponent<Enemycontroler>();

@@ -253,7 +253,7 @@ public class PacksControler : MonoBehaviour {
                 int i = 0;
                 System.Random rnd = new System.Random();
                 int randNum = 0;
-                while(i < maxPullPerPack)
+                while(i < maxPullPerPack && lines.Any(line => line != "" && !line.Contains("!") && !line.Contains("#")))
                 {
                     randNum = rnd.Next(0, lines.Length);
                     //Check for only cards with real ids.

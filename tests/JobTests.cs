@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,7 +16,7 @@ public class JobTests : IDisposable
     static readonly string Repo = FindRepo();
     readonly string play = Path.Combine(Path.GetTempPath(), "ygo-" + Guid.NewGuid().ToString("N"));
     readonly string edo;
-    readonly Scene scene;
+    Scene scene;
 
     public JobTests()
     {
@@ -164,6 +165,11 @@ public class JobTests : IDisposable
         Assert.Equal(before + 6, MainCards(AdvDeckPath).Count);
         Assert.Equal(File.ReadAllText(AdvDeckPath), File.ReadAllText(EdoDeckPath));
         Assert.Equal("100", scene.BalanceText.text);
+
+        File.WriteAllText(Path.Combine(play, "YGOAdventure/Assets/Resources/Packs/Headers.ydk"), "#created by YGO Adventure\n#main\n!side\n");
+        Task<List<string>> pull = Task.Run(() => scene.GameController.GetComponent<PacksControler>().getCardsFormPack("Headers"));
+        Assert.True(pull.Wait(10000));
+        Assert.Empty(pull.Result);
     }
 
     [Fact]
@@ -190,6 +196,9 @@ public class JobTests : IDisposable
     [Fact]
     public void DuelsClimbTheLadderOfEnemies()
     {
+        string weevil = Path.Combine(play, "YGOAdventure/Assets/Resources/Enemies/1/101.txt");
+        File.WriteAllText(weevil, File.ReadAllText(weevil).Replace("\n", "\r\n"));
+        scene = new Scene(Repo, edo);
         List<string> kept = MainCards(EdoDeckPath).Skip(2).ToList();
         File.WriteAllText(EdoDeckPath, "#main\n" + string.Join("\n", kept) + "\n");
         Environment.SetEnvironmentVariable("WINDBOT_RESULT", "Win");
@@ -240,6 +249,11 @@ public class JobTests : IDisposable
         Assert.Equal(deck, File.ReadAllText(AdvDeckPath));
         Assert.Equal("500", scene.BalanceText.text);
         Assert.False(File.Exists(Path.Combine(edo, "EDOPro.log")));
+
+        File.Delete(EdoDeckPath);
+        Enemy("Rex").StarDuel();
+        Assert.Equal("\t you can't remove more than 5 cards form Edo", scene.Info()[1]);
+        Assert.Equal(deck, File.ReadAllText(EdoDeckPath));
     }
 
     [Fact]
@@ -253,20 +267,24 @@ public class JobTests : IDisposable
     public void DeckControlerAddsRemovesListsAndDisplaysCards()
     {
         DeckControler DC = scene.DC;
+        string deck = File.ReadAllText(AdvDeckPath);
         List<string> before = DC.ListDeckIDs();
         DC.AddCards(new List<string> { "4031928", "24094653", "4031928" });
         DC.RemoveCard("4031928");
+        DC.RemoveCard("403192");
         List<string> after = DC.ListDeckIDs();
         Assert.Equal(before.Count + 2, after.Count);
-        Assert.Single(after, "4031928");
-        Assert.Contains("24094653", after);
-        Assert.Equal(after, DC.ListDeckNames());
-        Assert.Contains("24094653", DC.readDeck());
+        Assert.Equal(deck.Replace("#main", "#main\n24094653\n4031928"), DC.readDeck());
 
-        DC.DisplayDeck(new List<string> { "4031928", "24094653" });
+        DC.DisplayDeck(new List<string> { "4031928", "24094653" }, new List<string> { "23995346" });
         List<GameObject> shown = Scene.Shown(scene.MainDeckDisplay);
         Assert.Equal(new[] { "Change of Heart", "Polymerization" }, shown.Select(s => Text(s.transform, "Panel/cardName").Trim()));
         Assert.All(shown, s => Assert.NotNull(Scene.Part<Image>(s, "Image").sprite));
+        Assert.Equal(new[] { "Blue-Eyes Ultimate Dragon" }, Scene.Shown(scene.ExtraDeckDisplay).Select(s => Text(s.transform, "Panel/cardName").Trim()));
+
+        File.WriteAllText(AdvDeckPath, DC.readDeck().Replace("\n", "\r\n"));
+        DC.EDOPath = Path.Combine(play, "Games/ProjectIgnis/");
+        Assert.Equal(after, DC.ListDeckNames());
     }
 
     [Fact]

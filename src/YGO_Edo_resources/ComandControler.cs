@@ -408,7 +408,7 @@ public class ComandControler : MonoBehaviour
         catch (Exception e)
         {
             UnityEngine.Debug.Log(e);
-            return null;
+            return new List<string>();
         }
     }
 

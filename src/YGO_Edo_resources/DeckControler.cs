@@ -82,14 +82,14 @@ public class DeckControler : MonoBehaviour
     {
         string dektpath = Path.Combine(deckPath, deckName);
         string text = File.ReadAllText(dektpath);
-        Regex rx = new Regex(Regex.Escape(card));
+        Regex rx = new Regex("(?<=^|\n)" + Regex.Escape(card) + "\r?(\n|$)");
         // Will remove only one element
-        text = rx.Replace("\n" + text, "", 1);
+        text = rx.Replace(text, "", 1);
         File.WriteAllText(dektpath, text);
         
     }
 
-    public void DisplayDeck(List<string> List)
+    public void DisplayDeck(List<string> List, List<string> ExtraList)
     {
         
         
@@ -100,7 +100,7 @@ public class DeckControler : MonoBehaviour
             inc += 1;
         }
         inc = 0;
-        foreach (var x in List)
+        foreach (var x in ExtraList)
         {
             DisplayCard(new Vector3(-200 + 100 * inc, 0, 0), x, "ExtraDeckDisplay");
             inc += 1;
@@ -174,7 +174,7 @@ public class DeckControler : MonoBehaviour
     public List<string> ListDeckNames()
     {
         try{
-            List<string> deck =  new List<string>(File.ReadAllText(Path.Combine(Path.Combine(EDOPath,deckPath),deckName)).Split('\n'));
+            List<string> deck =  new List<string>(File.ReadAllLines(Path.Combine(deckPath,deckName)));
 
             List<string> deckClean = new List<string>();
             foreach (var card in deck)

@@ -72,7 +72,7 @@ public class Enemycontroler : MonoBehaviour
         foreach (string filepath in enemyFiles)
         {
 
-            string[] enemyfile_clean = File.ReadAllText(filepath).Split('\n');
+            string[] enemyfile_clean = File.ReadAllLines(filepath);
             string enemyID = Path.GetFileName(filepath).Replace(".txt", "");
             string EnemyName = enemyfile_clean[0].Replace("Name=", "").Replace(" ", "");
             string EnemyDeck = enemyfile_clean[1].Replace("Deck=", "").Replace(" ", "");
