@@ -253,7 +253,8 @@ public class PacksControler : MonoBehaviour {
                 int i = 0;
                 System.Random rnd = new System.Random();
                 int randNum = 0;
-                while(i < maxPullPerPack && lines.Any(line => line != "" && !line.Contains("!") && !line.Contains("#")))
+                bool hasCards = lines.Any(line => line != "" && !line.Contains("!") && !line.Contains("#"));
+                while(i < maxPullPerPack && hasCards)
                 {
                     randNum = rnd.Next(0, lines.Length);
                     //Check for only cards with real ids.
