@@ -13,7 +13,7 @@ public class SingleInfo : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        GeteComandControler();
+        GetComandControler();
     }
 
     private void GetGameControler()
@@ -24,7 +24,7 @@ public class SingleInfo : MonoBehaviour {
         }
     }
 
-    private void GeteComandControler()
+    private void GetComandControler()
     {
         if (!CC)
         {

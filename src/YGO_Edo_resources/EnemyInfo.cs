@@ -12,7 +12,7 @@ public class EnemyInfo : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        GeteComandControler();
+        GetComandControler();
     }
 
     // Update is called once per frame
@@ -29,7 +29,7 @@ public class EnemyInfo : MonoBehaviour
     }
 
 
-    void GeteComandControler()
+    void GetComandControler()
     {
         if (!CC)
         {

@@ -12,7 +12,7 @@ public class PackInfo : MonoBehaviour
     public int price;
     void Start()
     {
-        GeteComandControler();
+        GetComandControler();
     }
 
   
@@ -30,7 +30,7 @@ public class PackInfo : MonoBehaviour
     }
 
 
-    void GeteComandControler()
+    void GetComandControler()
     {
         if (!CC)
         {
