@@ -231,7 +231,7 @@ public class PacksControler : MonoBehaviour {
         return cards;
     }
 
-    public List<string> getCardsFormPack(string PackName)
+    public List<string> getCardsFromPack(string PackName)
     {
         string pack = "";
         List<string> cards = new List<string>();

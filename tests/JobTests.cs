@@ -167,7 +167,7 @@ public class JobTests : IDisposable
         Assert.Equal("100", scene.BalanceText.text);
 
         File.WriteAllText(Path.Combine(play, "YGOAdventure/Assets/Resources/Packs/Headers.ydk"), "#created by YGO Adventure\n#main\n!side\n");
-        Task<List<string>> pull = Task.Run(() => scene.GameController.GetComponent<PacksControler>().getCardsFormPack("Headers"));
+        Task<List<string>> pull = Task.Run(() => scene.GameController.GetComponent<PacksControler>().getCardsFromPack("Headers"));
         Assert.True(pull.Wait(10000));
         Assert.Empty(pull.Result);
     }

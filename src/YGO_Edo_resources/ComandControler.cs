@@ -184,7 +184,7 @@ public class ComandControler : MonoBehaviour
     {
         if (balance >= PackPrice)
         {
-            List<string> cards = PC.getCardsFormPack(PackName);
+            List<string> cards = PC.getCardsFromPack(PackName);
             DC.AddCards(cards);
             TransferDecksAdvToEdo();
             Dictionary<int, string> names = DB.GetDBNames();
