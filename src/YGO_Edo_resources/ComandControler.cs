@@ -18,7 +18,7 @@ public class ComandControler : MonoBehaviour
     public string EDOPath = "C:\\ProjectIgnis\\"; //aPath to edopro, a default value is here, but you should restart this application after installing the game to this path.
       private string EDOURL = "https://mega.nz/file/9SoRnIKA#4dhuMY83KIFqhuEZCUbqoUSzUoBukkQuEmhyW2i1_p8";//Download link for EDOPro
      string deckPath = "../YGOAdventure/Assets/Resources/";
-     string staringDecks = "StartingDecks/";
+     string startingDecks = "StartingDecks/";
      string ScriptsPath = "../YGOAdventure/Assets/Resources/Scripts/";
      string PicsPath = "../YGOAdventure/Assets/Resources/Pics/";
      string ExpansionsPath = "../YGOAdventure/Assets/Resources/Expansions/";
@@ -114,7 +114,7 @@ public class ComandControler : MonoBehaviour
 
     public void writeInfoText(string info)
     {
-        bool c = true;
+        bool useFirstPrefab = true;
         
         string [] infoParts = info.Split('\n');
 
@@ -123,16 +123,16 @@ public class ComandControler : MonoBehaviour
         {
             if (infoPart != "")
             {
-                GameObject preVal;
-                if (c)
+                GameObject prefab;
+                if (useFirstPrefab)
                 {
-                    preVal = txtPrefav1;
+                    prefab = txtPrefav1;
                 }
                 else 
                 {
-                    preVal = txtPrefav2;
+                    prefab = txtPrefav2;
                 }
-                GameObject newInfoText = Instantiate(preVal, new Vector3(0, 0, 0), Quaternion.identity);
+                GameObject newInfoText = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
 
 
 
@@ -140,7 +140,7 @@ public class ComandControler : MonoBehaviour
                 GetChildWithName(GetChildWithName(newInfoText, "Panel"), "Text").GetComponent<Text>().text = infoPart;
                 newInfoText.transform.SetParent(InfoText.transform);
                 newInfoText.transform.localScale = new Vector3(InfoText.transform.localScale.x, 1, 1);
-                c = !c;
+                useFirstPrefab = !useFirstPrefab;
             }
         }
 
@@ -213,14 +213,14 @@ public class ComandControler : MonoBehaviour
         }
 
     void getStartingDeck(){
-        string dir = Path.Combine(deckPath,staringDecks);
+        string dir = Path.Combine(deckPath,startingDecks);
         if (Directory.Exists(dir)) {
             try {
                 System.Random rnd = new System.Random();
                 string[] ListOfDecks = System.IO.Directory.GetFiles(dir, "*.ydk");
-                string decource = ListOfDecks[rnd.Next(ListOfDecks.Length)];
+                string decsource = ListOfDecks[rnd.Next(ListOfDecks.Length)];
                 string decdest = Path.Combine(deckPath,deckName);
-                string text = System.IO.File.ReadAllText(decource);
+                string text = System.IO.File.ReadAllText(decsource);
                 System.IO.File.WriteAllText(decdest, text);
                 TransferDecksAdvToEdo();
             }catch (Exception e) {
@@ -335,9 +335,9 @@ public class ComandControler : MonoBehaviour
         Name = SanitizeArgument(Name);
         Deck = SanitizeArgument(Deck);
         Dialog = SanitizeArgument(Dialog);
-        string EXOT = ExecuteCommandSync("cd " + windBotPath + "&& WindBot.exe deck=" + Deck + " Name="+ Name+" Dialog=" + Dialog);
+        string botOutput = ExecuteCommandSync("cd " + windBotPath + "&& WindBot.exe deck=" + Deck + " Name="+ Name+" Dialog=" + Dialog);
         UnityEngine.Debug.Log("WindBot.exe deck=" + Deck + " Name=" + Name + " Dialog=" + Dialog);
-        if (EXOT.Contains("result: Lose"))
+        if (botOutput.Contains("result: Lose"))
         {
             UnityEngine.Debug.Log("Player Wins");
             balance += int.Parse(Price);
@@ -371,7 +371,7 @@ public class ComandControler : MonoBehaviour
     /// This means that only up to 5 cards are allowd to be removed from you final to you main deck to ne updated.
     /// </summary>
 
-    public int CompareDecks(int MaxDorps)
+    public int CompareDecks(int MaxDrops)
     {
         List<string> EDOPro = readDeck(Path.Combine(EDOPath + "deck/", deckName));
         List<string> Deck = readDeck(Path.Combine(deckPath, deckName));
@@ -380,7 +380,7 @@ public class ComandControler : MonoBehaviour
         {
             return 1;
         }
-        else if (EDOPro.Count < Deck.Count - MaxDorps)
+        else if (EDOPro.Count < Deck.Count - MaxDrops)
         {
             return 2;
         }
