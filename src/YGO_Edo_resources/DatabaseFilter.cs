@@ -29,13 +29,13 @@ public class DatabaseFilter : MonoBehaviour
         cardsMap = new Dictionary<int, string>();
         
         foreach (string idNameCombo in File.ReadAllText(Path.Combine(DBPath, DBName)).Split('\n')){
-            int j = idNameCombo.IndexOf("\t");
-            if (j >= 0){
-                string s1 = idNameCombo.Remove(j);
-                string s2 = idNameCombo.Remove(0,j);
+            int tabIndex = idNameCombo.IndexOf("\t");
+            if (tabIndex >= 0){
+                string idText = idNameCombo.Remove(tabIndex);
+                string cardName = idNameCombo.Remove(0,tabIndex);
                 int id = 0;
-                Int32.TryParse(s1, out id);
-                cardsMap.Add(id,s2);
+                Int32.TryParse(idText, out id);
+                cardsMap.Add(id,cardName);
             }
         }
         return cardsMap;

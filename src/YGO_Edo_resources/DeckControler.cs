@@ -71,21 +71,21 @@ public class DeckControler : MonoBehaviour
 
     public void AddCard(string card)
     {
-        string dektpath = Path.Combine(deckPath, deckName);
-        string text = File.ReadAllText(dektpath);
+        string deckFilePath = Path.Combine(deckPath, deckName);
+        string text = File.ReadAllText(deckFilePath);
         text = text.Replace("#main", "#main\n" + card);
         
-        File.WriteAllText(dektpath, text);
+        File.WriteAllText(deckFilePath, text);
         UnityEngine.Debug.Log(card);
     }
     public void RemoveCard(string card)
     {
-        string dektpath = Path.Combine(deckPath, deckName);
-        string text = File.ReadAllText(dektpath);
+        string deckFilePath = Path.Combine(deckPath, deckName);
+        string text = File.ReadAllText(deckFilePath);
         Regex rx = new Regex("(?<=^|\n)" + Regex.Escape(card) + "\r?(\n|$)");
         // Will remove only one element
         text = rx.Replace(text, "", 1);
-        File.WriteAllText(dektpath, text);
+        File.WriteAllText(deckFilePath, text);
         
     }
 

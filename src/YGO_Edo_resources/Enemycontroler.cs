@@ -116,13 +116,13 @@ public class Enemycontroler : MonoBehaviour
 
 
         // Start Callback script to setup and start duel on the boject clikcing event handler
-        EnemyInfo ES = newEnemySlot.GetComponent<EnemyInfo>();
-        if (ES)
+        EnemyInfo enemyInfo = newEnemySlot.GetComponent<EnemyInfo>();
+        if (enemyInfo)
         {
-            ES.Name = EnemyName;
-            ES.Deck = EnemyDeck;
-            ES.Dialog = EnemyDialog;
-            ES.Price = EnemyPrice;
+            enemyInfo.Name = EnemyName;
+            enemyInfo.Deck = EnemyDeck;
+            enemyInfo.Dialog = EnemyDialog;
+            enemyInfo.Price = EnemyPrice;
         }
         else
         {
