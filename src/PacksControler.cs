@@ -61,7 +61,7 @@ public class PacksControler : MonoBehaviour {
         //Instantiate the new card
         GameObject newCard = Instantiate(PackSlotPrefab,
             new Vector3(0, 0, 0),
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
 
         //Parent the card to the display area
         newCard.transform.SetParent(GameObject.FindGameObjectWithTag(areaTag).transform, false);

@@ -397,7 +397,7 @@ public class ComandControler : MonoBehaviour
             List<string> deckClean = new List<string>();
             foreach (var card in deck)
             {
-                if (!card.Contains('#'.ToString()) & !card.Contains("!side".ToString()) & !string.IsNullOrEmpty(card))
+                if (!card.Contains("#") & !card.Contains("!side") & !string.IsNullOrEmpty(card))
                 {
                     deckClean.Add(card);
 

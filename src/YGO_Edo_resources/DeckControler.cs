@@ -44,7 +44,6 @@ public class DeckControler : MonoBehaviour
     public void AddCards(List<string> Cards) {
 
         try { 
-            string text = File.ReadAllText(Path.Combine(deckPath, deckName));
             foreach (string card in Cards) {
                 AddCard(card);
             }
@@ -57,7 +56,6 @@ public class DeckControler : MonoBehaviour
 
         try
         {
-            string text = File.ReadAllText(Path.Combine(deckPath, deckName));
             foreach (string card in Cards)
             {
                 RemoveCard(card);
@@ -179,18 +177,13 @@ public class DeckControler : MonoBehaviour
             List<string> deckClean = new List<string>();
             foreach (var card in deck)
             {
-                if ( !card.Contains('#'.ToString()) &  !card.Contains("!side".ToString()) & !string.IsNullOrEmpty(card) )
+                if ( !card.Contains("#") &  !card.Contains("!side") & !string.IsNullOrEmpty(card) )
                 {
                     deckClean.Add(card);
                     
                 }
             }
-            deck =  deckClean;
-            foreach (string card in deck) {
-                int outnum = 0;
-                int.TryParse(card, out outnum);
-            }
-            return deck;
+            return deckClean;
         }catch (Exception e)
         {
             UnityEngine.Debug.LogException(e, this);
@@ -207,7 +200,7 @@ public class DeckControler : MonoBehaviour
             List<string> deckClean = new List<string>();
             foreach (var card in deck)
             {
-                if (!card.Contains('#'.ToString()) & !card.Contains("!side".ToString()) & !string.IsNullOrEmpty(card))
+                if (!card.Contains("#") & !card.Contains("!side") & !string.IsNullOrEmpty(card))
                 {
                     deckClean.Add(card.Trim('\r', '\n'));
                     UnityEngine.Debug.Log(card);
