@@ -9,16 +9,16 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Each job through the scene that the start builds, in a play folder of the test's own. One class, so the
-// tests run one at a time: the working folder and the static CC fields are the process's.
-public class JobTests : IDisposable
+// Each part of the game through the scene that the start builds, in a play folder of the test's own. One
+// class, so the tests run one at a time: the working folder and the static CC fields are the process's.
+public class AdventureTests : IDisposable
 {
     static readonly string Repo = FindRepo();
     readonly string play = Path.Combine(Path.GetTempPath(), "ygo-" + Guid.NewGuid().ToString("N"));
     readonly string edo;
     Scene scene;
 
-    public JobTests()
+    public AdventureTests()
     {
         edo = Scene.LayOut(Repo, play);
         scene = new Scene(Repo, edo);
